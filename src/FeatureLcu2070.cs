@@ -72,10 +72,10 @@ internal class Lcu2070DataHandler : FeatureDataHandlerBase, IFileDataHandler {
     public Lcu2070DataHandler(FeatureViewModel viewModel)
         : base(viewModel, FeatureSet.Lcu2070) {
     }
-    private Lcu2070ViewModelData Model {
+    private new Lcu2070ViewModelData Model {
         get { return (Lcu2070ViewModelData)base.Model; }
     }
-    private Lcu2070ViewModelData TempModel {
+    private new Lcu2070ViewModelData TempModel {
         get { return (Lcu2070ViewModelData)base.TempModel; }
     }
 
