@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CommLayer;
+using FeatureGenerics;
 using FeatureGenerics.DataHandler;
 using FeatureGenerics.Scripts;
 using FeatureGenerics.ViewModel;
@@ -68,7 +69,7 @@ namespace FeatureLcu2070.Tests {
             AssertValues(handler.Model, 0x7F, 2, 3, 4);
             Assert.Empty(errors);
 
-            data.ItemData.Remove("YellowGroupSettings");
+            data.ItemData.Remove(FeatureSet.Lcu2070.YellowGroupSettings);
             Assert.Null(handler.SetFeatureData(data, true, true));
             Assert.Single(errors);
         }
